@@ -327,8 +327,8 @@ namespace KBpRpepmBD
             catch (CommunicationException e)
             {
                 // Connection and timeout failures are reported through the return value 0 and the
-                // error text, not by throwing. InicializaServer treats only 1 as a failure, so
-                // such a failure during a reconnect passes unnoticed.
+                // error text, not by throwing. InicializaServer treats 0 as a failure, so such a
+                // failure during a reconnect ends in a COMException.
                 p_data_out =0;
                 p_txtError = e.Message;
                 return 0;
@@ -601,10 +601,10 @@ namespace KBpRpepmBD
         private void InicializaServer()
         {
             Set_Appserver(g_valueA, g_valueB);
-            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
+            if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 0)
             {
-                // A login result of 1 is treated as a rejected login. The server's error text
-                // becomes the COM error.
+                // A login result of 0 is a rejected login. The server's error text becomes the
+                // COM error.
                 throw new COMException(g_Txterror);
             }
         }

@@ -4,13 +4,50 @@
 // `mono KBpRpepmWCF.exe [port]` (port 8733 by default).
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Linq;
 using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
+using System.ServiceModel.Dispatcher;
 using System.Threading;
 using KBpRpepmBD.ServiceReference;
 
 namespace KBpRpepmWCF
 {
+    /// <summary>
+    /// Sends each exception of an operation to the client as a fault with its text. Mono's own fault
+    /// reply fails here: it writes an empty fault code and no RelatesTo header, so the client never
+    /// matches it to its request and waits until its timeout.
+    /// </summary>
+    class Fallas : IErrorHandler, IServiceBehavior
+    {
+        public bool HandleError(Exception error)
+        {
+            return true;
+        }
+
+        public void ProvideFault(Exception error, MessageVersion version, ref Message fault)
+        {
+            fault = Message.CreateMessage(version, MessageFault.CreateFault(new FaultCode("Sender"), error.Message), "http://www.w3.org/2005/08/addressing/soap/fault");
+            fault.Headers.RelatesTo = OperationContext.Current.IncomingMessageHeaders.MessageId;
+        }
+
+        public void ApplyDispatchBehavior(ServiceDescription description, ServiceHostBase host)
+        {
+            foreach (ChannelDispatcher lDispatcher in host.ChannelDispatchers)
+                lDispatcher.ErrorHandlers.Add(this);
+        }
+
+        public void AddBindingParameters(ServiceDescription description, ServiceHostBase host, Collection<ServiceEndpoint> endpoints, BindingParameterCollection parameters)
+        {
+        }
+
+        public void Validate(ServiceDescription description, ServiceHostBase host)
+        {
+        }
+    }
+
     /// <summary>
     /// One instance per client session. A session must log in before any other call.
     /// </summary>
@@ -27,6 +64,7 @@ namespace KBpRpepmWCF
         {
             string lPuerto = args.Length > 0 ? args[0] : "8733";
             ServiceHost lHost = new ServiceHost(typeof(Servicio));
+            lHost.Description.Behaviors.Add(new Fallas());
             lHost.AddServiceEndpoint(typeof(IKBpRpepmWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + lPuerto + "/IKBpRpepmWCF");
             lHost.Open();
             Console.WriteLine("KBpRpepmWCF escuchando en net.tcp://localhost:" + lPuerto + "/IKBpRpepmWCF");

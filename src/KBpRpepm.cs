@@ -52,9 +52,10 @@ namespace KBpRpepmBD
 
 
         /// <summary>
-        /// Forwards a delta to the server. A lost connection or a timeout triggers one reconnect
-        /// and one retry. If the retry throws, that exception reaches the client unwrapped, because
-        /// a throw inside a catch block is not caught by the sibling catch blocks.
+        /// Forwards a delta to the server. A lost connection triggers one reconnect and one retry; a
+        /// timeout does not, as the server may have applied the delta. If the retry throws, that
+        /// exception reaches the client unwrapped, because a throw inside a catch block is not
+        /// caught by the sibling catch blocks.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -85,15 +86,11 @@ namespace KBpRpepmBD
                 }
                 else return objeto;
             }
-            catch (TimeoutException)
+            catch (TimeoutException ex)
             {
-                InicializaServer();
-                object objeto = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (objeto == null)
-                {
-                    return System.DBNull.Value;
-                }
-                else return objeto;
+                // Timeouts here are not retried: the server may have applied the delta. The client
+                // gets the prompt to log in again.
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (Exception e)
             {
@@ -517,8 +514,9 @@ namespace KBpRpepmBD
         }
 
         /// <summary>
-        /// Retried once after a reconnect, like AS_ApplyUpdates. The input is cast again inside
-        /// each handler because the variable from the try block is out of scope there.
+        /// Retried once after a reconnect, like AS_ApplyUpdates, but not after a timeout. The input
+        /// is cast again inside each handler because the variable from the try block is out of
+        /// scope there.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -547,16 +545,10 @@ namespace KBpRpepmBD
                 pDataOUT = auxOut;
                 return lRes;
             }
-            catch (TimeoutException)
+            catch (TimeoutException e)
             {
-                InicializaServer();
-                object[] objData = (object[])pDataIN;
-                object[] auxOut;
-                int lRes = com.EjecutarSQL(objData, out auxOut, out pStError); ;
-
-                pDataOUT = auxOut;
-                return lRes;
-
+                // Not retried: the server may have run the statement already.
+                throw new COMException(e.GetType().FullName + "  " + Message);
             }
             catch (Exception e)
             {

@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace KBpRpepmBD.Tests
@@ -36,6 +38,25 @@ namespace KBpRpepmBD.Tests
             string lError;
             Assert.Equal(1, lServer.EjecutarSQL(new object[] { "select 1" }, out lDataOut, out lError));
             Assert.Equal(new object[] { "select 1" }, lDataOut);
+        }
+
+        [Fact]
+        public void A_timed_out_delta_or_SQL_is_not_sent_again_and_asks_to_log_in_again()
+        {
+            KBpRpepm lServer = g_servidor.Conectar();
+            KBpRpepm lServerSQL = g_servidor.Conectar();
+            // A one-second timeout on each channel: the held stand-in gets the request and never
+            // answers it.
+            foreach (KBpRpepm lCliente in new[] { lServer, lServerSQL })
+                ((IContextChannel)typeof(KBpRpepm).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(lCliente)).OperationTimeout = TimeSpan.FromSeconds(1);
+            g_servidor.Suspender();
+
+            int lErrores;
+            object lOwnerData = null;
+            Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => lServer.AS_ApplyUpdates("P", "d", 0, out lErrores, ref lOwnerData)).Message);
+            object lDataOut;
+            string lError;
+            Assert.Contains("El tiempo de inactividad", Assert.Throws<COMException>(() => lServerSQL.EjecutarSQL(new object[] { "select 1" }, out lDataOut, out lError)).Message);
         }
 
         [Fact]

@@ -46,6 +46,14 @@ namespace KBpRpepmBD.Tests
         }
 
         /// <summary>
+        /// Holds the stand-in with SIGSTOP: it takes the requests and answers none until it is killed.
+        /// </summary>
+        public void Suspender()
+        {
+            Process.Start("kill", "-STOP " + g_proceso.Id).WaitForExit();
+        }
+
+        /// <summary>
         /// A KBpRpepm pointed at the stand-in, as a host creates it, after a login as pUsuario.
         /// </summary>
         public KBpRpepm Conectar(string pUsuario = "usuario")

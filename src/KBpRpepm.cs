@@ -611,6 +611,11 @@ namespace KBpRpepmBD
         {
             g_valueA = valueA;
             g_valueB = valueB;
+            if (com != null)
+            {
+                // The replaced channel is aborted so that its connection is not left open.
+                ((IClientChannel)com).Abort();
+            }
             ServiceWrapper<ServiceReference.IKBpRpepmWCF> lService = new ServiceWrapper<ServiceReference.IKBpRpepmWCF>(valueA, valueB);
             com = lService.Channel;
 

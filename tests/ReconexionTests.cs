@@ -7,7 +7,8 @@ using Xunit;
 namespace KBpRpepmBD.Tests
 {
     /// <summary>
-    /// A lost connection: each test kills its own stand-in and starts it again on the same port.
+    /// A lost connection or a timeout: each test has its own stand-in, which it kills and starts
+    /// again on the same port, or holds.
     /// </summary>
     public class ReconexionTests : IDisposable
     {

@@ -11,7 +11,7 @@ namespace KBpRpepmBD
     [Guid("D6B77C8C-DCB3-47A9-B942-207B6E65B7D7"), ComVisible(true)]
     public interface IRemoteAppGateway
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string host, string port);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();

@@ -40,8 +40,8 @@ namespace KBpRpepmBD
         /// <summary>
         /// Stored by Set_Appserver so InicializaServer can build a new channel to the same server.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
 
 
@@ -592,7 +592,7 @@ namespace KBpRpepmBD
         /// </summary>
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 0)
             {
                 // A login result of 0 is a rejected login. The server's error text becomes the
@@ -604,19 +604,19 @@ namespace KBpRpepmBD
         
 
         /// <summary>
-        /// Replaces the channel with a new one built from the two values. Set_Appserver must be
+        /// Replaces the channel with a new one to the server at host and port. Set_Appserver must be
         /// called before any other method.
         /// </summary>
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string host, string port)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = host;
+            g_port = port;
             if (com != null)
             {
                 // The replaced channel is aborted so that its connection is not left open.
                 ((IClientChannel)com).Abort();
             }
-            ServiceWrapper<ServiceReference.IKBpRpepmWCF> lService = new ServiceWrapper<ServiceReference.IKBpRpepmWCF>(valueA, valueB);
+            ServiceWrapper<ServiceReference.IKBpRpepmWCF> lService = new ServiceWrapper<ServiceReference.IKBpRpepmWCF>(host, port);
             com = lService.Channel;
 
         }

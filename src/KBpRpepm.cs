@@ -524,7 +524,7 @@ namespace KBpRpepmBD
             {
                 object[] objData = (object[])pDataIN;
                 object[] auxOut;
-                int lRes = com.EjecutarSQL(objData, out auxOut, out pStError); ;
+                int lRes = com.EjecutarSQL(objData, out auxOut, out pStError);
 
                 pDataOUT = auxOut;
                 return lRes;
@@ -540,7 +540,7 @@ namespace KBpRpepmBD
                 InicializaServer();
                 object[] objData = (object[])pDataIN;
                 object[] auxOut;
-                int lRes = com.EjecutarSQL(objData, out auxOut, out pStError); ;
+                int lRes = com.EjecutarSQL(objData, out auxOut, out pStError);
 
                 pDataOUT = auxOut;
                 return lRes;

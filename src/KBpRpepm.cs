@@ -437,9 +437,8 @@ namespace KBpRpepmBD
         {
             try
             {
-                object[] pArrPrograma_ = (object[])pArrPrograma;
                 object[] auxOut;
-                com.BuscarPathProgramaArreglo(pArrPrograma_, pStParams, pStTipUsua, pStCodUsua, out auxOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out auxOut);
                 pDataOUT = auxOut;
             }
             catch (FaultException e)

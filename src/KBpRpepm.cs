@@ -114,24 +114,24 @@ namespace KBpRpepmBD
                 Params = "";
             }
 
-            object[] otr;
+            object[] objParams;
             if (Params is object[] && !(Params is DBNull))
             {
-                otr = (object[])Params;
+                objParams = (object[])Params;
             }
             else
             {
-                otr = new object[1];
+                objParams = new object[1];
                 // A scalar Params, for example 5, is sent as { 5 }.
-                otr[0] = Params;
+                objParams[0] = Params;
             }
 
 
             try
             {
-                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref otr, ref OwnerData);
+                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
                 // Params is reset to "", so the client never gets back the array the server
-                // returned through ref otr.
+                // returned through ref objParams.
                 Params = "";
                 return obj;
                 }
@@ -142,14 +142,14 @@ namespace KBpRpepmBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref otr, ref OwnerData);
+                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
                 Params = "";
                 return obj;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref otr, ref OwnerData);
+                object obj = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref objParams, ref OwnerData);
                 Params = "";
                 return obj;
             }
@@ -165,19 +165,19 @@ namespace KBpRpepmBD
         /// </summary>
         public object AS_DataRequest(string ProviderName, object Data)
         {
-            object[] otr;
+            object[] objData;
             if (!(Data is DBNull))
             {
-                otr = (object[])Data;
+                objData = (object[])Data;
             }
             else
             {
-                otr = new object[1];
-                otr[0] = "";
+                objData = new object[1];
+                objData[0] = "";
             }
             try
             {
-            return com.AS_DataRequest(ProviderName, otr);
+            return com.AS_DataRequest(ProviderName, objData);
             }
             catch (FaultException e)
             {
@@ -186,7 +186,7 @@ namespace KBpRpepmBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                return com.AS_DataRequest(ProviderName, otr);
+                return com.AS_DataRequest(ProviderName, objData);
             }
             catch (TimeoutException ex)
             {
